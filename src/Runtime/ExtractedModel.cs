@@ -261,36 +261,6 @@ public abstract class ViewInfo
 }
 
 /// <summary>
-/// Type of view.
-/// </summary>
-public enum ViewType
-{
-    /// <summary>
-    /// The three members map one to one onto ListViewInfo, DetailViewInfo and DashboardViewInfo,
-    /// each of which returns its member from the abstract Type property. Adding a member therefore
-    /// needs a matching ViewInfo subclass, or nothing will ever report it. GetListViews and
-    /// GetDetailViews filter by CLR type rather than by this value, so there is no helper for
-    /// dashboards: a DashboardViewInfo in Views is reachable only through GetView,
-    /// GetViewsForEntity or a direct scan of the list. Because no numbers are assigned, values
-    /// follow declaration order starting at zero, and inserting or reordering members changes the
-    /// numeric value of every later member. Any stored or serialized form that writes the number
-    /// rather than the name would then read back as a different view type.
-    /// </summary>
-    ListView,
-    /// <summary>
-    /// Numeric value 1, derived from declaration order; moving this member changes it and the value
-    /// of DashboardView after it.
-    /// </summary>
-    DetailView,
-    /// <summary>
-    /// Has no GetXxxViews helper on ExtractedModel, so dashboards must be found through GetView,
-    /// GetViewsForEntity or by scanning Views directly. Its numeric value is 2 from declaration
-    /// order.
-    /// </summary>
-    DashboardView
-}
-
-/// <summary>
 /// A ListView showing a collection of entities.
 /// </summary>
 public sealed class ListViewInfo : ViewInfo
@@ -477,4 +447,111 @@ public sealed class DashboardItemInfo
     
     /// <summary>Display caption.</summary>
     public string Caption { get; init; }
+}
+
+/// <summary>
+/// Metadata about the model extraction
+/// </summary>
+public sealed class ExtractionMetadata
+{
+    /// <summary>
+    /// When the extraction occurred
+    /// </summary>
+    public DateTime ExtractedAt { get; set; }
+
+    /// <summary>
+    /// Version of the extractor tool
+    /// </summary>
+    public string ExtractorVersion { get; set; } = "1.0.0";
+
+    /// <summary>
+    /// XAF version
+    /// </summary>
+    public string XafVersion { get; set; } = "";
+
+    /// <summary>
+    /// Source type (Application, Database, Combined)
+    /// </summary>
+    public string Source { get; set; } = "Application";
+
+    /// <summary>
+    /// Application name
+    /// </summary>
+    public string ApplicationName { get; set; } = "";
+
+    /// <summary>
+    /// Target platform (WinForms, Blazor, Web)
+    /// </summary>
+    public string? Platform { get; set; }
+
+    /// <summary>
+    /// Summary of what was extracted
+    /// </summary>
+    public ExtractionSummary Summary { get; set; } = new();
+}
+
+/// <summary>
+/// Summary statistics of the extracted model
+/// </summary>
+public sealed class ExtractionSummary
+{
+    /// <summary>
+    /// Total number of business classes
+    /// </summary>
+    public int TotalClasses { get; set; }
+
+    /// <summary>
+    /// Total number of persistent classes
+    /// </summary>
+    public int PersistentClasses { get; set; }
+
+    /// <summary>
+    /// Total number of non-persistent classes
+    /// </summary>
+    public int NonPersistentClasses { get; set; }
+
+    /// <summary>
+    /// Total number of views
+    /// </summary>
+    public int TotalViews { get; set; }
+
+    /// <summary>
+    /// Number of ListViews
+    /// </summary>
+    public int ListViews { get; set; }
+
+    /// <summary>
+    /// Number of DetailViews
+    /// </summary>
+    public int DetailViews { get; set; }
+
+    /// <summary>
+    /// Number of DashboardViews
+    /// </summary>
+    public int DashboardViews { get; set; }
+
+    /// <summary>
+    /// Total number of actions
+    /// </summary>
+    public int TotalActions { get; set; }
+
+    /// <summary>
+    /// Number of simple actions
+    /// </summary>
+    public int SimpleActions { get; set; }
+
+    /// <summary>
+    /// Number of single choice actions
+    /// </summary>
+    public int SingleChoiceActions { get; set; }
+
+    /// <summary>
+    /// Number of parameterized actions
+    /// </summary>
+    public int ParameterizedActions { get; set; }
+
+    /// <summary>
+    /// Total number of navigation items
+    /// </summary>
+    public int NavigationItems { get; set; }
 }
