@@ -16,6 +16,42 @@ public sealed class SchemaExtractor
     private readonly Dictionary<string, EnumTypeInfo> _enumTypes = [];
     private Dictionary<string, ModelNodeInfo>? _nodesInfo;
 
+    /// <summary>
+    /// Extracts the schema of every model node type registered for the application's model.
+    /// </summary>
+    public XafModelSchema Extract(XafApplication application)
+    {
+        // The extractor may be reused, so enums collected for an earlier application are dropped.
+        _processedEnums.Clear();
+        _enumTypes.Clear();
+
+        var creatorInfo = ((ModelApplication)application.Model).CreatorInstance;
+        var schema = new XafModelSchema
+        {
+            XafVersion = GetXafVersion(),
+            Platform = GetPlatform(application),
+            QuickReference = new ModelNodeQuickReference
+            {
+                BusinessObjects = [],
+                Views = [],
+                ViewItems = [],
+                Navigation = [],
+                Actions = [],
+                BlazorSpecific = [],
+            },
+        };
+
+        ExtractNodeTypes(creatorInfo, schema);
+
+        foreach (var (fullName, enumType) in _enumTypes)
+        {
+            schema.EnumTypes[fullName] = enumType;
+        }
+
+        BuildQuickReference(schema);
+        return schema;
+    }
+
     private void ExtractNodeTypes(ModelApplicationCreatorInfoBase creatorInfo, XafModelSchema schema)
     {
         // Access the protected NodesInfo property via reflection
@@ -607,7 +643,39 @@ public sealed class SchemaExtractor
             {
                 quickRef.BlazorSpecific.Add(info.Name);
             }
+
+            // The other lists follow the concern that the node's name shows; a name may fall into
+            // more than one.
+            if (ContainsAny(info.Name, "BOModel", "Class", "Member"))
+            {
+                quickRef.BusinessObjects.Add(info.Name);
+            }
+
+            if (info.Name.EndsWith("View", StringComparison.Ordinal) || info.Name.EndsWith("Views", StringComparison.Ordinal))
+            {
+                quickRef.Views.Add(info.Name);
+            }
+
+            if (ContainsAny(info.Name, "ViewItem", "PropertyEditor", "Column", "Layout"))
+            {
+                quickRef.ViewItems.Add(info.Name);
+            }
+
+            if (info.Name.Contains("Navigation", StringComparison.Ordinal))
+            {
+                quickRef.Navigation.Add(info.Name);
+            }
+
+            if (info.Name.Contains("Action", StringComparison.Ordinal))
+            {
+                quickRef.Actions.Add(info.Name);
+            }
         }
+    }
+
+    private static bool ContainsAny(string name, params string[] parts)
+    {
+        return parts.Any(part => name.Contains(part, StringComparison.Ordinal));
     }
 
     /// <summary>
