@@ -1,3 +1,5 @@
+using System.Text.Json.Serialization;
+
 namespace XafModelExtractor.Core.Runtime;
 
 /// <summary>
@@ -230,6 +232,9 @@ public sealed class ActionInfo
 /// <summary>
 /// A view (ListView or DetailView) derived from type system.
 /// </summary>
+[JsonDerivedType(typeof(ListViewInfo))]
+[JsonDerivedType(typeof(DetailViewInfo))]
+[JsonDerivedType(typeof(DashboardViewInfo))]
 public abstract class ViewInfo
 {
     /// <summary>Unique view identifier.</summary>
