@@ -1,6 +1,5 @@
 // Stand-in for the XAF framework's model creator: it describes each model node interface that a
-// model reaches, computed by reflection over the interfaces, the way the framework's own creator
-// registers them.
+// model reaches, computed by reflection over the interfaces.
 using System.Collections;
 using System.ComponentModel;
 using System.Reflection;
