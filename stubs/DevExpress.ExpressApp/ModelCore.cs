@@ -34,8 +34,9 @@ public class ModelApplicationCreatorInfoBase
 
     private void AddType(Type type)
     {
-        if (!NodesInfo.TryAdd(type.FullName!, new ModelNodeInfo(type))) return;
-        foreach (var childType in NodesInfo[type.FullName!].GetChildrenTypes().Values)
+        if (NodesInfo.ContainsKey(type.FullName!)) return;
+        var info = NodesInfo[type.FullName!] = new ModelNodeInfo(type);
+        foreach (var childType in info.GetChildrenTypes().Values)
             AddType(childType);
         var list = type.GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IModelList<>));
         if (list != null) AddType(list.GetGenericArguments()[0]);
