@@ -137,17 +137,18 @@ public sealed class SchemaExtractor
             IsBrowsable = GetIsBrowsable(nodeInfo.BaseInterface, valueInfo.Name),
         };
 
-        // For enum types, capture the enum information
-        if (typeKind == PropertyTypeKind.Enum && propType.IsEnum)
+        // For enum types, capture the enum information (a nullable enum by its underlying type)
+        var enumType = Nullable.GetUnderlyingType(propType) ?? propType;
+        if (typeKind == PropertyTypeKind.Enum && enumType.IsEnum)
         {
             // PropertyMetadata is a record, so "with" builds a copy; the reassignment keeps the
             // properties set in the initializer above.
             metadata = metadata with
             {
-                EnumTypeName = propType.FullName,
-                EnumValues = Enum.GetNames(propType).ToList()
+                EnumTypeName = enumType.FullName,
+                EnumValues = Enum.GetNames(enumType).ToList()
             };
-            CollectEnumType(propType);
+            CollectEnumType(enumType);
         }
 
         // For reference types, determine the target
@@ -507,9 +508,7 @@ public sealed class SchemaExtractor
             return null;
         }
 
-        // Unlike the description lookup, this checks only the node's own interface, so a category
-        // declared on an inherited property is not found.
-        var propInfo = interfaceType.GetProperty(propertyName);
+        var propInfo = FindPropertyInHierarchy(interfaceType, propertyName);
 
         if (propInfo == null)
         {
@@ -528,7 +527,7 @@ public sealed class SchemaExtractor
             return true;
         }
 
-        var prop = interfaceType.GetProperty(propertyName);
+        var prop = FindPropertyInHierarchy(interfaceType, propertyName);
 
         var browsableAttr = prop?.GetCustomAttribute<System.ComponentModel.BrowsableAttribute>();
 

@@ -86,6 +86,17 @@ public class SchemaExtractorTests
     }
 
     [Fact]
+    public void NullableEnumProperty_RecordsItsEnum()
+    {
+        var schema = new ModelExtractor().ExtractSchema(new ContosoBlazorApplication { Model = new StatusModel() });
+
+        var status = Property(schema, "StatusOptions", "DefaultStatus");
+        Assert.Equal((PropertyTypeKind.Enum, "Contoso.Module.OrderStatus"), (status.TypeKind, status.EnumTypeName));
+        Assert.Equal(["New", "Shipped"], status.EnumValues);
+        Assert.Contains("Contoso.Module.OrderStatus", schema.EnumTypes.Keys);
+    }
+
+    [Fact]
     public void QuickReference_SortsNodeTypesByConcern()
     {
         var quickRef = Extract().QuickReference;

@@ -43,6 +43,16 @@ namespace XafModelExtractor.Core.Tests
         public Color Accent { get; set; }
     }
 
+    public interface IModelStatusOptions
+    {
+        OrderStatus? DefaultStatus { get; set; }
+    }
+
+    public class StatusModel : ModelApplication, IModelStatusOptions
+    {
+        public OrderStatus? DefaultStatus { get; set; }
+    }
+
     /// <summary>
     /// Builds a small application model by hand on the stand-in, as a host application would.
     /// </summary>
