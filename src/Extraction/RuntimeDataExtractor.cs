@@ -389,11 +389,7 @@ public class RuntimeDataExtractor
                 };
                 
                 // Recursively process nested items
-                System.Collections.IEnumerable? modelGroupChildren = modelGroup;
-                if (modelGroupChildren != null)
-                {
-                    ExtractLayoutChildren(modelGroupChildren, group);
-                }
+                ExtractLayoutChildren(modelGroup, group);
                 
                 // The child group is added only after its own subtree is filled, so nesting depth
                 // follows the model exactly; recursion depth equals layout depth.
@@ -488,11 +484,7 @@ public class RuntimeDataExtractor
         }
         
         // Assign to extracted model
-        var navigationProperty = typeof(ExtractedModel).GetProperty("Navigation");
-        if (navigationProperty != null && navigationProperty.CanWrite)
-        {
-            navigationProperty.SetValue(extractedModel, navInfo);
-        }
+        extractedModel.Navigation = navInfo;
     }
 
     private void ExtractNavigationChildren(IModelNavigationItem parent, List<NavigationItemInfo> items)
