@@ -562,9 +562,8 @@ public sealed class SchemaExtractor
             return null;
         }
 
-        foreach (var kvp in _nodesInfo)
+        foreach (var nodeInfo in _nodesInfo.Values)
         {
-            var nodeInfo = kvp.Value;
             // The name fallback matches interfaces that share a simple name across namespaces, and
             // the first match in dictionary order decides the key property returned.
             if (nodeInfo.BaseInterface == childType ||
@@ -607,21 +606,21 @@ public sealed class SchemaExtractor
     {
         // Try to determine platform from the application type or assembly
         var appType = application.GetType();
-        // The full type name of the application class is tested, not the assembly name; "Blazor"
-        // is checked before "Win" and "Web", and the first substring match decides.
-        var assemblyName = appType.FullName ?? appType.Name;
+        // The full type name of the application class is tested; "Blazor" is checked before "Win"
+        // and "Web", and the first substring match decides.
+        var fullName = appType.FullName ?? appType.Name;
 
-        if (assemblyName.Contains("Blazor", StringComparison.OrdinalIgnoreCase))
+        if (fullName.Contains("Blazor", StringComparison.OrdinalIgnoreCase))
         {
             return "Blazor";
         }
 
-        if (assemblyName.Contains("Win", StringComparison.OrdinalIgnoreCase))
+        if (fullName.Contains("Win", StringComparison.OrdinalIgnoreCase))
         {
             return "WinForms";
         }
 
-        if (assemblyName.Contains("Web", StringComparison.OrdinalIgnoreCase))
+        if (fullName.Contains("Web", StringComparison.OrdinalIgnoreCase))
         {
             return "WebForms";
         }
@@ -726,7 +725,7 @@ public sealed class SchemaExtractor
         foreach (var iface in interfacesToCheck)
         {
             var attrs = iface.GetCustomAttributes(typeof(ModelDefaultAttribute), false);
-            foreach (ModelDefaultAttribute attr in attrs.Cast<ModelDefaultAttribute>())
+            foreach (ModelDefaultAttribute attr in attrs)
             {
                 // More derived interfaces override base ones, so only add if not already present
                 if (!defaults.ContainsKey(attr.PropertyName))
