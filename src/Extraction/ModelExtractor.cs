@@ -11,7 +11,7 @@ using XafModelExtractor.Core.Schema;
 namespace XafModelExtractor.Core.Extraction;
 
 /// <summary>
-/// Orchestrates schema extraction (Layer 1) and runtime data extraction (Layer 2).
+/// Orchestrates schema extraction and runtime data extraction.
 /// </summary>
 public class ModelExtractor : IModelExtractor
 {
